@@ -99,6 +99,7 @@ namespace WebEcs {
             IntPtr hdc = g.GetHdc();
             int iDpiX = NativeWin32.GetDeviceCaps(hdc, NativeWin32.LOGPIXELSX);
             int iDpiY = NativeWin32.GetDeviceCaps(hdc, NativeWin32.LOGPIXELSY);
+            g.ReleaseHdc(hdc);
 
             // Login Button
             if (iDpiX == 120 && iDpiY == 120) {
@@ -531,8 +532,6 @@ namespace WebEcs {
                 FileInfo[] fi = di.GetFiles("*.*");
                 bool bUploadedOne = false;
                 foreach (FileInfo nextFile in fi) {
-                    // sPostUploadFile is left holding the last file sent. UploadedEcsClaimFile
-                    // writes this one name in every success line.
                     sPostUploadFile = nextFile.FullName;
                     main.WriteActivityFile("Attempting to upload file '" + sPostUploadFile + "'");
                     main.WriteCaptureFile("Attempting to upload file '" + sPostUploadFile + "'", 0);
@@ -589,8 +588,8 @@ namespace WebEcs {
                     DirectoryInfo di = new DirectoryInfo(main.webScript.sUploadDirectory);
                     FileInfo[] fi = di.GetFiles("*.*");
                     foreach (FileInfo nextFile in fi) {
-                        main.WriteActivityFile("File '" + sPostUploadFile + "' was successfully uploaded");
-                        main.WriteCaptureFile("File '" + sPostUploadFile + "' was successfully uploaded", 0);
+                        main.WriteActivityFile("File '" + nextFile.FullName + "' was successfully uploaded");
+                        main.WriteCaptureFile("File '" + nextFile.FullName + "' was successfully uploaded", 0);
                         // Counts one file per file deleted, not per confirmation.
                         main.iViewerFilesUploaded++;
 
