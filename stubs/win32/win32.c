@@ -48,5 +48,5 @@ void mouse_event(unsigned int flags, long long dx, long long dy, long long data,
     if (flags & MOUSEEVENTF_LEFTUP) {
         XTestFakeButtonEvent(d, 1, False, 0);
     }
-    XFlush(d);
+    XSync(d, False);
 }
