@@ -28,19 +28,18 @@ namespace WebEcs {
         // Raises the click of the button with sButtonText on the form titled sTitle, without
         // waiting for its handler, which may open a modal dialog.
         public bool AutomateDialogButtonEx(string sTitle, string sButtonText) {
-            Form form = WaitForForm(sTitle, sButtonText);
-            if (form == null) {
+            Button button = WaitForButton(sTitle, sButtonText);
+            if (button == null) {
                 Capture(main, "Could not find button '" + sButtonText + "' on '" + sTitle + "'");
                 return false;
             }
-            Button button = (Button)FindControl(form, c => c is Button && c.Text == sButtonText);
             Capture(main, "Pressing button '" + sButtonText + "' on '" + sTitle + "'");
-            form.BeginInvoke(new MethodInvoker(button.PerformClick));
+            button.BeginInvoke(new MethodInvoker(button.PerformClick));
             return true;
         }
         //-----------------------------------------------------------------
         // Waits for the open form titled sTitle that holds a button with sButtonText.
-        private static Form WaitForForm(string sTitle, string sButtonText) {
+        private static Button WaitForButton(string sTitle, string sButtonText) {
             for (DateTime dtEnd = DateTime.Now.AddSeconds(WAIT_SECONDS); DateTime.Now < dtEnd; Thread.Sleep(250)) {
                 ArrayList alForms;
                 try {
@@ -49,8 +48,9 @@ namespace WebEcs {
                     continue;
                 }
                 foreach (Form form in alForms) {
-                    if (form.Text == sTitle && form.IsHandleCreated && FindControl(form, c => c is Button && c.Text == sButtonText) != null) {
-                        return form;
+                    Control button = form.Text == sTitle && form.IsHandleCreated ? FindControl(form, c => c is Button && c.Text == sButtonText) : null;
+                    if (button != null) {
+                        return (Button)button;
                     }
                 }
             }
@@ -67,17 +67,18 @@ namespace WebEcs {
         }
         // Answers a file dialog: its "File name:" box gets sPath, then sButtonText is pressed.
         private static bool AnswerFileDialog(MedicaidMaMain main, string sTitle, string sButtonText, string sPath) {
-            Form dialog = WaitForForm(sTitle, sButtonText);
-            if (dialog == null) {
+            Button button = WaitForButton(sTitle, sButtonText);
+            if (button == null) {
                 Capture(main, "The '" + sTitle + "' dialog did not open");
                 return false;
             }
             Capture(main, "Answering '" + sTitle + "' with '" + sPath + "'");
+            Form dialog = button.FindForm();
             dialog.Invoke(new MethodInvoker(delegate {
                 Control label = FindControl(dialog, c => c is Label && c.Text == "File name:");
                 Control box = FindControl(label.Parent, c => c is ComboBox && Math.Abs(c.Top - label.Top) < label.Height);
                 box.Text = sPath;
-                ((Button)FindControl(dialog, c => c is Button && c.Text == sButtonText)).PerformClick();
+                button.PerformClick();
             }));
             return true;
         }
