@@ -26,15 +26,16 @@ namespace IeDriver {
         protected override void OnPaint(PaintEventArgs e) {
             Graphics g = e.Graphics;
             g.Clear(Color.White);
+            Dictionary<HtmlNode, Rectangle> htPlaced = Placed();
             int iY = 8;
             foreach (HtmlNode text in driver.document.DocumentNode.Descendants("#text")) {
                 string sText = WebDriver.Text(text);
-                if (sText != "" && !text.Ancestors().Any(a => a.Name == "title" || a.Name == "script" || a.Name == "style" || Box(a) != Rectangle.Empty)) {
+                if (sText != "" && !text.Ancestors().Any(a => a.Name == "title" || a.Name == "script" || a.Name == "style" || htPlaced.ContainsKey(a))) {
                     g.DrawString(sText, Font, Brushes.Black, 8, iY);
                     iY += Font.Height + 4;
                 }
             }
-            foreach (KeyValuePair<HtmlNode, Rectangle> placed in Placed()) {
+            foreach (KeyValuePair<HtmlNode, Rectangle> placed in htPlaced) {
                 HtmlNode node = placed.Key;
                 string sType = node.GetAttributeValue("type", "").ToLower();
                 string sLabel = node.Name == "input" || node.Name == "select" ? WebDriver.Value(node) : WebDriver.Text(node);
@@ -58,10 +59,16 @@ namespace IeDriver {
             }
         }
         //-----------------------------------------------------------------
-        private IEnumerable<KeyValuePair<HtmlNode, Rectangle>> Placed() {
-            return driver.document.DocumentNode.Descendants()
-                .Select(n => new KeyValuePair<HtmlNode, Rectangle>(n, Box(n)))
-                .Where(p => p.Value != Rectangle.Empty).ToList();
+        // The page's elements that their style places
+        private Dictionary<HtmlNode, Rectangle> Placed() {
+            Dictionary<HtmlNode, Rectangle> htPlaced = new Dictionary<HtmlNode, Rectangle>();
+            foreach (HtmlNode node in driver.document.DocumentNode.Descendants()) {
+                Rectangle box = Box(node);
+                if (box != Rectangle.Empty) {
+                    htPlaced[node] = box;
+                }
+            }
+            return htPlaced;
         }
         private static Rectangle Box(HtmlNode node) {
             Dictionary<string, int> htBox = new Dictionary<string, int>();

@@ -108,21 +108,29 @@ namespace IeDriver {
         }
         // Fetches before returning; DocumentCompleted is raised later, from the message loop.
         private void Load(HttpRequestMessage request) {
-            string sHtml;
+            string sHtml = null;
+            string sAttachment = null;
+            byte[] abAttachment = null;
             try {
                 HttpResponseMessage response = client.SendAsync(request).Result;
                 System.Net.Http.Headers.ContentDispositionHeaderValue disposition = response.Content.Headers.ContentDisposition;
                 if (disposition != null && disposition.DispositionType == "attachment") {
-                    SaveAttachment(disposition.FileName.Trim('"'), response.Content.ReadAsByteArrayAsync().Result);
-                    return;
+                    sAttachment = disposition.FileName.Trim('"');
+                    abAttachment = response.Content.ReadAsByteArrayAsync().Result;
+                } else {
+                    sHtml = response.Content.ReadAsStringAsync().Result;
+                    uPage = response.RequestMessage.RequestUri;
                 }
-                sHtml = response.Content.ReadAsStringAsync().Result;
-                uPage = response.RequestMessage.RequestUri;
             } catch (Exception) {
                 // What the proxy in front of the portal answers when the portal can't be reached
                 sHtml = "<html><head><title>ERROR: The requested URL could not be retrieved</title></head>" +
                     "<body><h2>ERROR</h2><p>The requested URL could not be retrieved</p><p>" + request.RequestUri + "</p></body></html>";
                 uPage = request.RequestUri;
+            }
+            // An attachment is saved and leaves the page as it was.
+            if (sHtml == null) {
+                SaveAttachment(sAttachment, abAttachment);
+                return;
             }
             document = new HtmlAgilityPack.HtmlDocument();
             document.LoadHtml(sHtml);
@@ -150,7 +158,7 @@ namespace IeDriver {
         }
         public void SetDropBoxValueAlternate(string sId, string sValue, bool bFireChange) {
             HtmlNode[] options = Find(sId).Descendants("option").ToArray();
-            HtmlNode chosen = options.FirstOrDefault(o => o.GetAttributeValue("value", Text(o)) == sValue || Text(o) == sValue);
+            HtmlNode chosen = options.FirstOrDefault(o => OptionValue(o) == sValue || Text(o) == sValue);
             if (chosen == null) {
                 throw new ArgumentException("No option '" + sValue + "' in '" + sId + "'");
             }
@@ -214,12 +222,15 @@ namespace IeDriver {
             if (field.Name == "select") {
                 HtmlNode option = field.Descendants("option").FirstOrDefault(o => o.Attributes["selected"] != null)
                     ?? field.Descendants("option").FirstOrDefault();
-                return option == null ? "" : option.GetAttributeValue("value", Text(option));
+                return option == null ? "" : OptionValue(option);
             }
             if (field.Name == "textarea") {
                 return Text(field);
             }
             return HtmlEntity.DeEntitize(field.GetAttributeValue("value", ""));
+        }
+        private static string OptionValue(HtmlNode option) {
+            return option.GetAttributeValue("value", Text(option));
         }
         private Uri Resolve(string sUrl) {
             return uPage == null ? new Uri(sUrl) : new Uri(uPage, sUrl);
