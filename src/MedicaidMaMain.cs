@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 
 using IeDriver;
@@ -34,6 +35,8 @@ namespace WebEcs {
         public int iViewerFilesUploaded = 0;
         public ArrayList alFileTypes = new ArrayList();
         public Hashtable htViewerFileList = new Hashtable();
+        // Set by the viewer once a search's results are in htViewerFileList
+        public AutoResetEvent oViewerFileListFilled = new AutoResetEvent(false);
 
         public WebScript webScript = new WebScript();
         public WebDriver webDriver = null;

@@ -100,6 +100,7 @@ namespace WebEcs {
             int iDpiX = NativeWin32.GetDeviceCaps(hdc, NativeWin32.LOGPIXELSX);
             int iDpiY = NativeWin32.GetDeviceCaps(hdc, NativeWin32.LOGPIXELSY);
             g.ReleaseHdc(hdc);
+            g.Dispose();
 
             // Login Button
             if (iDpiX == 120 && iDpiY == 120) {
@@ -277,6 +278,7 @@ namespace WebEcs {
 
             webBrowser.DocumentCompleted -= new WebBrowserDocumentCompletedEventHandler(webBrowser_DocumentCompleted_GetDownloadFiles);
             GetDownloadFiles();
+            main.oViewerFileListFilled.Set();
         }
         //-----------------------------------------------------------------
         // Action routines 
@@ -335,8 +337,7 @@ namespace WebEcs {
                 // this runs.
                 this.Cursor = new Cursor(Cursor.Current.Handle);
                 Cursor.Position = new Point(this.Location.X + iLoginButtonX, this.Location.Y + iLoginButtonY);
-                // The cursor is confined to the form's bounds. Nothing in this file releases the
-                // clip.
+                // The cursor is confined to the form's bounds until Dispose releases the clip.
                 Cursor.Clip = new Rectangle(this.Location, this.Size);
                 // MOUSEEVENTF_LEFTDOWN | MOUSEEVENTF_LEFTUP sends a press and a release at the
                 // current cursor position. The x and y arguments are ignored when these are
@@ -797,7 +798,7 @@ namespace WebEcs {
 
         /// <summary>
         /// Worker-thread loop. Each step is handed to the UI thread by raising a hidden button, and
-        /// fixed sleeps stand in for waiting on the page.
+        /// fixed sleeps stand in for waiting on the page. Only the search results are waited for.
         /// </summary>
         public static void AutoDownload(object oObject) {
             MedicaidMaMain main = (MedicaidMaMain)oObject;
@@ -812,14 +813,14 @@ namespace WebEcs {
             }
 
             dialog.AutomateDialogButtonEx("WebViewer", "Search");
-            // Five seconds for the search results to load and be read into htViewerFileList. If
-            // the page is slower, the loop may see an old or empty list.
-            Thread.Sleep(5000);
+            // Waits for the search results to load and be read into htViewerFileList, so the loop
+            // sees the new list and the UI thread no longer fills it. A search that never loads
+            // is given up after a minute.
+            main.oViewerFileListFilled.WaitOne(60000);
 
             main.WriteCaptureFile("Begin looping through report file links for downloading", 0);
 
-            // The hashtable is read while the UI thread may be refilling it. Hashtable order is
-            // not defined, so the order of downloads can vary.
+            // Hashtable order is not defined, so the order of downloads can vary.
             foreach (DictionaryEntry entry in main.htViewerFileList) {
                 string strFileName = entry.Key.ToString();
                 string strLinkValue = entry.Value.ToString();
@@ -850,7 +851,7 @@ namespace WebEcs {
 
                 main.sViewerFileTypeSearch = main.webScript.sDownloadSelectionTA1;
                 dialog.AutomateDialogButtonEx("WebViewer", "Search");
-                Thread.Sleep(5000);
+                main.oViewerFileListFilled.WaitOne(60000);
 
                 main.WriteCaptureFile("Begin looping through report file links for downloading", 0);
 
@@ -920,9 +921,13 @@ namespace WebEcs {
         }
         // Close any used resources
         protected override void Dispose(bool disposing) {
-            // components is never assigned in this file, so only base disposal runs here.
+            // components is never assigned in this file. The cursor clip set for the clicks is
+            // released.
             if (disposing && (components != null)) {
                 components.Dispose();
+            }
+            if (disposing) {
+                Cursor.Clip = Rectangle.Empty;
             }
             base.Dispose(disposing);
         }

@@ -3,7 +3,8 @@
 // src/WebScript.ini. Start: Portal --urls http://127.0.0.1:PORT DATAFOLDER, where DATAFOLDER holds
 // users.txt (name|password|provider ids|expired yes/no), reports/ (the report type is the file's
 // extension, its date the last write date) and uploads/ (what was received, listed in
-// received.txt as tracking number|provider|type|file).
+// received.txt as tracking number|provider|type|file). --SearchDelay MS before DATAFOLDER holds
+// each report search's answer back that many milliseconds, as a slow portal does.
 using System.Net;
 
 string sData = Path.GetFullPath(args[^1]);
@@ -163,6 +164,7 @@ app.MapPost("/download", async (HttpContext ctx) => {
     if (form["action"] != "Search") {
         return DownloadPage(ctx, "", "", "", "");
     }
+    await Task.Delay(app.Configuration.GetValue("SearchDelay", 0));
     DateTime dtFrom = Date(form["fromDate"], DateTime.MinValue), dtTo = Date(form["toDate"], DateTime.MaxValue);
     IEnumerable<string> asReports = Directory.GetFiles(Path.Combine(sData, "reports"))
         .Where(f => Path.GetExtension(f).Equals("." + form["downloadType"], StringComparison.OrdinalIgnoreCase))

@@ -21,7 +21,7 @@ namespace WebEcs.Tests {
 
         private readonly string sWork = Path.Combine(Path.GetTempPath(), "webecs-" + Guid.NewGuid().ToString("N"));
         private readonly int iPort = FreePort();
-        private readonly Process portal;
+        private Process portal;
 
         private string Data => Path.Combine(sWork, "portal");
         private string Upload => Path.Combine(sWork, "upload");
@@ -37,9 +37,11 @@ namespace WebEcs.Tests {
             Report("C.835", 2026, 3, 1);
             Report("D.999", 2026, 4, 1);
             Report("E.835", 2026, 2, 28);
-
+            StartPortal("");
+        }
+        private void StartPortal(string sOptions) {
             string sPortal = Path.Combine(sRoot, "stubs", "Portal", "bin", sConfiguration, "net10.0", "Portal.dll");
-            portal = Process.Start(new ProcessStartInfo("dotnet", "\"" + sPortal + "\" --urls http://127.0.0.1:" + iPort + " \"" + Data + "\"") {
+            portal = Process.Start(new ProcessStartInfo("dotnet", "\"" + sPortal + "\" --urls http://127.0.0.1:" + iPort + " " + sOptions + "\"" + Data + "\"") {
                 UseShellExecute = false, RedirectStandardOutput = true
             });
             portal.BeginOutputReadLine();
@@ -100,8 +102,15 @@ namespace WebEcs.Tests {
             Assert.Equal(new[] { "A.999", "B.TA1" }, Downloaded());
         }
 
-        [Fact]
-        public void Download_FetchesResponsesInRangeThenLogsOut() {
+        [Theory]
+        [InlineData(0)]
+        [InlineData(6000)]
+        public void Download_FetchesResponsesInRangeThenLogsOut(int iSearchDelay) {
+            if (iSearchDelay > 0) {
+                portal.Kill();
+                portal.WaitForExit();
+                StartPortal("--SearchDelay " + iSearchDelay + " ");
+            }
             File.WriteAllText(Path.Combine(Download, "old.999"), "from an earlier run");
 
             Assert.True(Run(User("1", "D"), iPort, 150, null));
@@ -136,9 +145,12 @@ namespace WebEcs.Tests {
                 .Replace("sUploadDirectory=upload", "sUploadDirectory=" + Upload)
                 .Replace("sDownloadDirectory=download", "sDownloadDirectory=" + Download));
             string sExe = Path.Combine(sRoot, "src", "bin", sConfiguration, "net48", "WebEcs.exe");
-            using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + sExe + "\" run.ini script.ini") {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + sExe + "\" run.ini script.ini") {
                 UseShellExecute = false, WorkingDirectory = sWork
-            })) {
+            };
+            // Mono's file dialogs keep their last folder in ~/.mono; an earlier test's folder is gone.
+            start.EnvironmentVariables["HOME"] = sWork;
+            using (Process program = Process.Start(start)) {
                 for (DateTime dtEnd = DateTime.Now.AddSeconds(iSeconds); DateTime.Now < dtEnd && !program.HasExited; Thread.Sleep(250)) {
                     if (sUntilFile != null && Output(sUntilFile) != "") {
                         break;
