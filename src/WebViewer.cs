@@ -20,7 +20,7 @@ namespace WebEcs {
 
         /// <summary>
         /// Error codes passed to WriteErrorFile. This file uses URL_ACCESS_ERROR, PAGE_LOAD_ERROR
-        /// and USER_LOGIN_ERROR; the layout code also reuses USER_ABORT_ERROR as a coordinate.
+        /// and USER_LOGIN_ERROR.
         /// </summary>
         public const int UNDEFINED_ERROR = 0;
         public const int OS_VERSION_ERROR = 1;
@@ -975,7 +975,7 @@ namespace WebEcs {
             // searchButton
             // 
             this.searchButton.BackgroundImageLayout = ImageLayout.None;
-            this.searchButton.Location = new System.Drawing.Point(USER_ABORT_ERROR, USER_ABORT_ERROR);
+            this.searchButton.Location = new System.Drawing.Point(10, 10);
             this.searchButton.Name = "searchButton";
             this.searchButton.Size = new System.Drawing.Size(5, 5);
             this.searchButton.TabIndex = 2;
@@ -986,7 +986,7 @@ namespace WebEcs {
             // clearButton
             // 
             this.clearButton.BackgroundImageLayout = ImageLayout.None;
-            this.clearButton.Location = new System.Drawing.Point(USER_ABORT_ERROR, USER_ABORT_ERROR);
+            this.clearButton.Location = new System.Drawing.Point(10, 10);
             this.clearButton.Name = "clearButton";
             this.clearButton.Size = new System.Drawing.Size(5, 5);
             this.clearButton.TabIndex = 2;
