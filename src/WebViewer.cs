@@ -145,12 +145,12 @@ namespace WebEcs {
 
             // The DPI and the chosen offsets are logged so a missed click can be traced back to
             // the coordinates that were used.
-            this.main.WriteCaptureFile("iDpiX = " + iDpiX + ", iDpiY = " + iDpiY + "", 0);
+            this.main.WriteCaptureFile("iDpiX = " + iDpiX + ", iDpiY = " + iDpiY, 0);
 
-            this.main.WriteCaptureFile("iLoginButtonX = " + iLoginButtonX + ", iLoginButtonY = " + iLoginButtonY + "", 0);
-            this.main.WriteCaptureFile("iChangeButtonX = " + iChangeButtonX + ", iChangeButtonY = " + iChangeButtonY + "", 0);
-            this.main.WriteCaptureFile("iUploadButton1X = " + iUploadButton1X + ", iUploadButton1Y = " + iUploadButton1Y + "", 0);
-            this.main.WriteCaptureFile("iUploadButton2X = " + iUploadButton2X + ", iUploadButton2Y = " + iUploadButton2Y + "", 0);
+            this.main.WriteCaptureFile("iLoginButtonX = " + iLoginButtonX + ", iLoginButtonY = " + iLoginButtonY, 0);
+            this.main.WriteCaptureFile("iChangeButtonX = " + iChangeButtonX + ", iChangeButtonY = " + iChangeButtonY, 0);
+            this.main.WriteCaptureFile("iUploadButton1X = " + iUploadButton1X + ", iUploadButton1Y = " + iUploadButton1Y, 0);
+            this.main.WriteCaptureFile("iUploadButton2X = " + iUploadButton2X + ", iUploadButton2Y = " + iUploadButton2Y, 0);
 
             // The first link in the handler chain. It is added before navigating, so the load that
             // NavigateToWebsite starts is caught.
@@ -342,7 +342,7 @@ namespace WebEcs {
                 // MOUSEEVENTF_LEFTDOWN | MOUSEEVENTF_LEFTUP sends a press and a release at the
                 // current cursor position. The x and y arguments are ignored when these are
                 // relative-move flags.
-                NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), (long)Cursor.Position.X, (long)Cursor.Position.Y, 0, 0);
+                NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), Cursor.Position.X, Cursor.Position.Y, 0, 0);
             } catch (Exception ee) {
                 main.WriteExceptionError("Cannot login to website", ee);
             }
@@ -410,7 +410,7 @@ namespace WebEcs {
                 this.Cursor = new Cursor(Cursor.Current.Handle);
                 Cursor.Position = new Point(this.Location.X + iChangeButtonX, this.Location.Y + iChangeButtonY);
                 Cursor.Clip = new Rectangle(this.Location, this.Size);
-                NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), (long)Cursor.Position.X, (long)Cursor.Position.Y, 0, 0);
+                NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), Cursor.Position.X, Cursor.Position.Y, 0, 0);
             } catch (Exception ee) {
                 main.WriteExceptionError("Cannot change password for website", ee);
             }
@@ -545,7 +545,7 @@ namespace WebEcs {
                         "' with upload file '" + sPostUploadFile + "'", 0);
                     main.webDriver.ClickAndSetEditBox(main.webScript.sUploadFileEditBox, sPostUploadFile);
 
-                    // The wait is given 30 as its limit.
+                    // Waits up to 30 seconds for the file dialog to be answered.
                     upload.WaitForFileUpload(30);
 
                     if (main.sRunMode.Equals("1")) {
@@ -561,12 +561,12 @@ namespace WebEcs {
                     this.Cursor = new Cursor(Cursor.Current.Handle);
                     Cursor.Position = new Point(this.Location.X + iUploadButton1X, this.Location.Y + iUploadButton1Y);
                     Cursor.Clip = new Rectangle(this.Location, this.Size);
-                    NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), (long)Cursor.Position.X, (long)Cursor.Position.Y, 0, 0);
+                    NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), Cursor.Position.X, Cursor.Position.Y, 0, 0);
 
                     this.Cursor = new Cursor(Cursor.Current.Handle);
                     Cursor.Position = new Point(this.Location.X + iUploadButton2X, this.Location.Y + iUploadButton2Y);
                     Cursor.Clip = new Rectangle(this.Location, this.Size);
-                    NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), (long)Cursor.Position.X, (long)Cursor.Position.Y, 0, 0);
+                    NativeWin32.mouse_event((uint)(NativeWin32.MOUSEEVENTF_LEFTDOWN | NativeWin32.MOUSEEVENTF_LEFTUP), Cursor.Position.X, Cursor.Position.Y, 0, 0);
 
                     // True once at least one file has been attempted. Zero files gives false.
                     bUploadedOne = true;
@@ -838,7 +838,7 @@ namespace WebEcs {
                 if (download.FileDownloaded()) {
                     main.WriteActivityFile("ECS report file '" + strFileName + "' downloaded");
                     main.iViewerFilesDownloaded++;
-                    main.WriteCaptureFile("" + main.iViewerFilesDownloaded + " Files have now been downloaded", 0);
+                    main.WriteCaptureFile(main.iViewerFilesDownloaded + " Files have now been downloaded", 0);
 
                     Thread.Sleep(2000);
                 }
@@ -869,7 +869,7 @@ namespace WebEcs {
                     if (download.FileDownloaded()) {
                         main.WriteActivityFile("ECS report file '" + strFileName + "' downloaded");
                         main.iViewerFilesDownloaded++;
-                        main.WriteCaptureFile("" + main.iViewerFilesDownloaded + " Files have now been downloaded", 0);
+                        main.WriteCaptureFile(main.iViewerFilesDownloaded + " Files have now been downloaded", 0);
 
                         Thread.Sleep(2000);
                     }
